@@ -336,7 +336,7 @@ public class PlayerController : MonoBehaviour, IPlayerController
         GUI.Label(new Rect(10, 10, 400, 20), "Sideways: " + sideways);
         GUI.Label(new Rect(10, 30, 400, 20), "Transversal: " + transversalVelocity + "   Mag: " + transversalVelocity.magnitude);
         GUI.Label(new Rect(10, 50, 400, 20), "Radial: " + radialVelocity + "   Mag: " + radialVelocity.magnitude);
-        GUI.Label(new Rect(10, 70, 400, 20), "Trans+Plat: " + transversalVelocity.magnitude + platformTransversalVelocity.magnitude);
+        GUI.Label(new Rect(10, 70, 400, 20), "Trans+Plat: " + (transversalVelocity.magnitude + platformTransversalVelocity.magnitude));
         GUI.Label(new Rect(10, 90, 400, 20), "Pos: " + transform.position + "   Prev Pos: " + prevPos);
         GUI.Label(new Rect(10, 110, 400, 20), "Vel x: " + charRigidbody.velocity.x + "   y: " + charRigidbody.velocity.y + "   Mag: " + charRigidbody.velocity.magnitude);
     }
