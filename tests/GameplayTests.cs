@@ -124,6 +124,8 @@ public class GameplayTests : SceneTest
         near(platform.getTransversalVelocity(), level.npc.platformTransversalVelocity);
         Assert.True(player.platformTransversalVelocity.magnitude > 0.5f);
         near(platform.outerAnticlockwisePoint, level.npc.edgeToReach);
+        float turned = platform.angularSpeed * Time.frameCount * Time.fixedDeltaTime;
+        Assert.InRange(Vector2.Distance(Level.pointAt(280 + turned, 6), platform.outerAnticlockwisePoint), 0, 1e-3f);
 
         hold("Horizontal", -1, 100);
         Assert.Null(player.transform.parent);
@@ -137,9 +139,10 @@ public class GameplayTests : SceneTest
         start();
         IPlayerController controller = player;
         controller.setPlatformTransversalVelocity(new Vector2(1, 0));
+        hold("Horizontal", 1, 30);
         controller.useLadderMaxTransversalVelocity();
         Assert.Equal(player.maxLadderTransversalVelocity + 1, player.maxTransversalVelocity);
-        hold("Horizontal", 1, 40, () => Assert.True(playerBody.velocity.magnitude <= player.maxTransversalVelocity + 1 + player.maxForce * Time.fixedDeltaTime));
+        hold("Horizontal", 1, 5, () => Assert.True(playerBody.velocity.magnitude <= player.maxTransversalVelocity + 1 + player.maxForce * Time.fixedDeltaTime));
 
         controller.useNormalMaxTransversalVelocity();
         Assert.Equal(player.maxNormalTransversalVelocity + 1, player.maxTransversalVelocity);
@@ -185,6 +188,7 @@ public class GameplayTests : SceneTest
         Assert.True(npc.groundedCheck.position.magnitude < radius(npc));
         runUntil(() => !npc.lookingClockwise, 300);
         runUntil(() => npc.currentPlatform == first, 300);
+        near(first.outerAnticlockwisePoint, npc.edgeToReach);
     }
 
     [Fact]
@@ -220,6 +224,10 @@ public class GameplayTests : SceneTest
         Assert.False(mouse.lookRight);
         Assert.True(mouse.transform.localScale.x < 0);
         Assert.Equal(mouse.speed, animator.GetFloat("speed"), 3);
+        Input.mousePosition = new Vector3(460, 300, 0);
+        Input.mouseButtonsDown.Add(0);
+        PlayerLoop.Run(1);
+        Assert.True(mouse.lookRight);
 
         Input.mouseButtonsDown.Add(1);
         PlayerLoop.Run(1);

@@ -30,7 +30,7 @@ public class GameObject
         return component;
     }
 
-    public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+    internal T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 }
 
 public class Component
@@ -99,8 +99,8 @@ public class Animator : Component
 // An orthographic camera looking along +z, pixelWidth by pixelHeight pixels, orthographicSize half its height in units.
 public class Camera : Component
 {
-    public float orthographicSize = 5;
-    public int pixelWidth = 800, pixelHeight = 600;
+    private const float orthographicSize = 5;
+    private const int pixelWidth = 800, pixelHeight = 600;
 
     public static Camera main => PlayerLoop.components.OfType<Camera>().FirstOrDefault(camera => camera.tag == "MainCamera");
 

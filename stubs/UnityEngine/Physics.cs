@@ -59,7 +59,7 @@ public class Collision2D
 
 public struct RaycastHit2D
 {
-    public Collider2D collider { get; internal set; }
+    internal Collider2D collider;
     public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 }
 
@@ -141,9 +141,9 @@ public static class Physics2D
 
 public struct Ray
 {
-    public Vector3 origin, direction;
+    internal Vector3 origin, direction;
 
-    public Ray(Vector3 origin, Vector3 direction)
+    internal Ray(Vector3 origin, Vector3 direction)
     {
         this.origin = origin;
         this.direction = direction.normalized;
