@@ -6,11 +6,9 @@ public class Level
 {
     public const float outerRadius = 10, innerRadius = 9, characterRadius = 0.5f;
 
-    public Ring ring;
     public PlayerController player;
     public WalkingNPC npc;
     public MovingPlatform movingPlatform;
-    public Transform ladder;
     public MouseController mouse;
 
     public Level()
@@ -32,12 +30,12 @@ public class Level
         addPlatform<Platform>(ringTransform, "Platform 4", 265, 315, outerRadius);
         movingPlatform = addPlatform<MovingPlatform>(ringTransform, "Platform 5", 280, 360, 6);
         movingPlatform.gameObject.tag = "Moving Platform";
-        ring = ringTransform.gameObject.AddComponent<Ring>();
+        ringTransform.gameObject.AddComponent<Ring>();
 
         GameObject core = addEdge(new GameObject("Centre").transform, "Core", arc(0, 360, 3));
         core.layer = LayerMask.NameToLayer("Core");
 
-        ladder = addEdge(null, "Ladder", new[] { pointAt(15, outerRadius), pointAt(15, outerRadius + 6) }).transform;
+        Transform ladder = addEdge(null, "Ladder", new[] { pointAt(15, outerRadius), pointAt(15, outerRadius + 6) }).transform;
         ladder.gameObject.tag = "Ladder";
         ladder.GetComponent<EdgeCollider2D>().isTrigger = true;
 
