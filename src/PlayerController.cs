@@ -209,7 +209,7 @@ public class PlayerController : MonoBehaviour, IPlayerController
             GameObject parent = transform.parent.gameObject;
             if (parent.tag.StartsWith("Platform"))
             {
-                MovingPlatform mp = (MovingPlatform)currentPlatform;
+                MovingPlatform mp = parent.transform.parent.GetComponent<MovingPlatform>();
 
                 if (clockwise == mp.clockwise)
                 {
@@ -333,7 +333,7 @@ public class PlayerController : MonoBehaviour, IPlayerController
     private void OnGUI()
     {
         GUI.Label(new Rect(10, 10, 100, 20), "GEMS: " + gemsCollected);
-        GUI.Label(new Rect(10, 10, 400, 20), "Sideways: " + sideways);
+        GUI.Label(new Rect(10, 130, 400, 20), "Sideways: " + sideways);
         GUI.Label(new Rect(10, 30, 400, 20), "Transversal: " + transversalVelocity + "   Mag: " + transversalVelocity.magnitude);
         GUI.Label(new Rect(10, 50, 400, 20), "Radial: " + radialVelocity + "   Mag: " + radialVelocity.magnitude);
         GUI.Label(new Rect(10, 70, 400, 20), "Trans+Plat: " + (transversalVelocity.magnitude + platformTransversalVelocity.magnitude));
@@ -390,7 +390,8 @@ public class PlayerController : MonoBehaviour, IPlayerController
                 setPlatformTransversalVelocity(Vector2.zero);
             }
 
-            setCurrentPlatform(null);
+            if (currentPlatform == other.transform.parent.GetComponent<Platform>())
+                setCurrentPlatform(null);
         }
     }
 
@@ -399,8 +400,8 @@ public class PlayerController : MonoBehaviour, IPlayerController
         if(other.collider.tag.StartsWith("Platform"))
             if(other.collider.transform.parent.tag == "Moving Platform")
             {
-                ((MovingPlatform)currentPlatform).calculateComponentVelocites();
-                setPlatformTransversalVelocity(((MovingPlatform)currentPlatform).getTransversalVelocity());
+                other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocites();
+                setPlatformTransversalVelocity(other.transform.parent.GetComponent<MovingPlatform>().getTransversalVelocity());
             }
     }
 }

@@ -324,9 +324,9 @@ public class WalkingNPC : NPCController, IController {
       currentPlatform = other.transform.parent.GetComponent<Platform>();
     }
     // If the platform is moving, take over its transversal velocity
-    if (other.collider.transform.parent.tag == "Moving Platform") {
-      ((MovingPlatform) currentPlatform).calculateComponentVelocites();
-      setPlatformTransversalVelocity(((MovingPlatform) currentPlatform).getTransversalVelocity());
+    if (other.collider.tag.StartsWith("Platform") && other.collider.transform.parent.tag == "Moving Platform") {
+      other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocites();
+      setPlatformTransversalVelocity(other.transform.parent.GetComponent<MovingPlatform>().getTransversalVelocity());
     }
   }
 

@@ -134,6 +134,24 @@ public class GameplayTests : SceneTest
     }
 
     [Fact]
+    public void PlayerAndNpcCrossBetweenTheMovingPlatformAndAStaticOneItTurnsInto()
+    {
+        start(350, 6.5f);
+        MovingPlatform moving = level.movingPlatform;
+        Platform still = Level.addPlatform<Platform>(new GameObject("Ring 2").transform, "Platform 0", 0, 40, 6);
+        level.npc.transform.position = Level.pointAt(1, 6.5f);
+        level.npc.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        PlayerLoop.Run(5);
+        Assert.Same(still, level.npc.currentPlatform);
+
+        runUntil(() => { hold("Horizontal", 1, 1); return player.transform.parent == null; }, 100);
+        Assert.Same(still, player.currentPlatform);
+        runUntil(() => { hold("Horizontal", -1, 1); return player.transform.parent != null; }, 100);
+        PlayerLoop.Run(20);
+        Assert.Same(moving, player.currentPlatform);
+    }
+
+    [Fact]
     public void CapsSwitchAndControllerCallsTakeEffect()
     {
         start();
@@ -175,6 +193,7 @@ public class GameplayTests : SceneTest
     public void NpcTurnsAtTheEdgeCrossesToTheConnectedPlatformAndBack()
     {
         start();
+        Level.addEdge(null, "Ground Without A Parent", Level.arc(105, 125, Level.outerRadius));
         WalkingNPC npc = level.npc;
         Platform first = npc.currentPlatform;
         Assert.Equal("Platform 2_0", first.name);
