@@ -144,10 +144,12 @@ public class GameplayTests : SceneTest
         PlayerLoop.Run(5);
         Assert.Same(still, level.npc.currentPlatform);
 
-        runUntil(() => { hold("Horizontal", 1, 1); return player.transform.parent == null; }, 100);
+        Input.axes["Horizontal"] = 1;
+        runUntil(() => player.transform.parent == null, 100);
         Assert.Same(still, player.currentPlatform);
-        runUntil(() => { hold("Horizontal", -1, 1); return player.transform.parent != null; }, 100);
-        PlayerLoop.Run(20);
+        Input.axes["Horizontal"] = -1;
+        runUntil(() => player.transform.parent != null, 100);
+        hold("Horizontal", 0, 20);
         Assert.Same(moving, player.currentPlatform);
     }
 
