@@ -52,9 +52,9 @@ public class MouseController : MonoBehaviour
 
     public void Flip()
     {
-        var transform = this.transform.localScale;
-        transform.x *= -1.0f;
-        this.transform.localScale = transform;
+        var scale = this.transform.localScale;
+        scale.x *= -1.0f;
+        this.transform.localScale = scale;
 
         lookRight = !lookRight;
     }

@@ -58,9 +58,9 @@ public class WalkingNPC : NPCController, IController {
     {
         if (LevelManager.gravityDirToggle == -1)
         {
-            var transform = this.transform.localScale;
-            transform.x *= -1.0f;
-            this.transform.localScale = transform;
+            var scale = this.transform.localScale;
+            scale.x *= -1.0f;
+            this.transform.localScale = scale;
         }
         setRotation();
         footDistance = groundedCheck.localPosition.magnitude;
@@ -95,9 +95,9 @@ public class WalkingNPC : NPCController, IController {
 
     public void Flip()
     {
-        var transform = this.transform.localScale;
-        transform.x *= -1.0f;
-        this.transform.localScale = transform;
+        var scale = this.transform.localScale;
+        scale.x *= -1.0f;
+        this.transform.localScale = scale;
         lookingClockwise = !lookingClockwise;
         hasFlipped = true;
     }
