@@ -20,7 +20,7 @@ public class MovingPlatform : Platform
     }
 
     // The platform's velocity along the ring where it stands now
-    public void calculateComponentVelocites()
+    public void calculateComponentVelocities()
     {
         Vector2 position = transform.position;
         Vector2 anticlockwiseTangent = new Vector2(-position.y, position.x);

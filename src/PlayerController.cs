@@ -400,7 +400,7 @@ public class PlayerController : MonoBehaviour, IPlayerController
         if(other.collider.tag.StartsWith("Platform"))
             if(other.collider.transform.parent.tag == "Moving Platform")
             {
-                other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocites();
+                other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocities();
                 setPlatformTransversalVelocity(other.transform.parent.GetComponent<MovingPlatform>().getTransversalVelocity());
             }
     }

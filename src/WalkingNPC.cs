@@ -325,7 +325,7 @@ public class WalkingNPC : NPCController, IController {
     }
     // If the platform is moving, take over its transversal velocity
     if (other.collider.tag.StartsWith("Platform") && other.collider.transform.parent.tag == "Moving Platform") {
-      other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocites();
+      other.transform.parent.GetComponent<MovingPlatform>().calculateComponentVelocities();
       setPlatformTransversalVelocity(other.transform.parent.GetComponent<MovingPlatform>().getTransversalVelocity());
     }
   }

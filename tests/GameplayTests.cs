@@ -119,7 +119,7 @@ public class GameplayTests : SceneTest
         float before = angle(player);
         PlayerLoop.Run(50);
         Assert.Equal(before + platform.angularSpeed, angle(player), 0.3);
-        platform.calculateComponentVelocites();
+        platform.calculateComponentVelocities();
         near(platform.getTransversalVelocity(), player.platformTransversalVelocity);
         near(platform.getTransversalVelocity(), level.npc.platformTransversalVelocity);
         Assert.True(player.platformTransversalVelocity.magnitude > 0.5f);
