@@ -146,7 +146,7 @@ public class WalkingNPC : NPCController, IController {
       transversalVelocity = charRigidbody.velocity.magnitude * Mathf.Sin(theta) * localGravityDir;
       
       // Need to make sure transversalVelocity has the correct sign
-      Vector2 localPos = (Vector2) transform.position;
+      Vector2 localPos = transform.position;
       Vector2 overshoot = (Vector2) transform.position + charRigidbody.velocity;
       float angle = Vector2.Angle(localPos, overshoot);
       angle = Mathf.Sign(Vector3.Cross(localPos, overshoot).z);
@@ -240,7 +240,7 @@ public class WalkingNPC : NPCController, IController {
   private void FixedUpdate()
     {
 
-      localGravityDir = (Vector2)(-transform.position.normalized * LevelManager.gravityDirToggle);
+      localGravityDir = -transform.position.normalized * LevelManager.gravityDirToggle;
       localGravity = localGravityDir * gravityForce;
 
       if (LevelManager.gravityDirToggle == -1) {
