@@ -175,11 +175,10 @@ public class PlayerController : MonoBehaviour, IPlayerController
             // Determine the direction of travel around the origin
             Vector2 src = transform.position;
             Vector2 dest = (Vector2)transform.position + charRigidbody.velocity;
-            float angle = Vector2.Angle(src, dest);
-            angle = Mathf.Sign(Vector3.Cross(src, dest).z);
+            float direction = Mathf.Sign(Vector3.Cross(src, dest).z);
 
 
-            if (angle >= 0)
+            if (direction >= 0)
             {
                 transversalVelocity = -right * transversalVelocity.magnitude;
                 clockwise = false;

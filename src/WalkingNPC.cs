@@ -85,9 +85,8 @@ public class WalkingNPC : NPCController, IController {
   }
 
   protected bool clockwise (Vector2 a, Vector2 b) {
-    float angle = Vector2.Angle(a, b);
-    angle = Mathf.Sign(Vector3.Cross(a, b).z);
-    if (angle >= 0.0f)
+    float direction = Mathf.Sign(Vector3.Cross(a, b).z);
+    if (direction >= 0.0f)
       return false;   
     else
       return true;
@@ -148,10 +147,9 @@ public class WalkingNPC : NPCController, IController {
       // Need to make sure transversalVelocity has the correct sign
       Vector2 localPos = transform.position;
       Vector2 overshoot = (Vector2) transform.position + charRigidbody.velocity;
-      float angle = Vector2.Angle(localPos, overshoot);
-      angle = Mathf.Sign(Vector3.Cross(localPos, overshoot).z);
+      float direction = Mathf.Sign(Vector3.Cross(localPos, overshoot).z);
 
-      if (angle >= 0.0f)
+      if (direction >= 0.0f)
         transversalVelocity = -right * transversalVelocity.magnitude;   
       else
         transversalVelocity = right * transversalVelocity.magnitude;  

@@ -25,12 +25,6 @@ public struct Vector2
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
-    public static float Angle(Vector2 from, Vector2 to)
-    {
-        float lengths = from.magnitude * to.magnitude;
-        return lengths == 0 ? 0 : Mathf.Acos(Mathf.Clamp(Dot(from, to) / lengths, -1, 1)) * 180 / Mathf.PI;
-    }
-
     public override string ToString() => $"({x:F2}, {y:F2})";
 }
 
